@@ -13,7 +13,7 @@ using Xunit;
 public class KNmPreaiTests : IDisposable
 {
     const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-    readonly string port;
+    readonly int port;
     ServiceHost host;
     readonly KNmPreai server = new KNmPreai();
 
@@ -21,10 +21,10 @@ public class KNmPreaiTests : IDisposable
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+        port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        host = KNmPreaiWCF.KNmPreaiWCF.Open(int.Parse(port));
-        server.Set_Appserver("localhost", port);
+        host = KNmPreaiWCF.KNmPreaiWCF.Open(port);
+        server.Set_Appserver("localhost", port.ToString());
     }
 
     public void Dispose()
@@ -51,8 +51,8 @@ public class KNmPreaiTests : IDisposable
 
     void Restart()
     {
-        host.Abort();
-        host = KNmPreaiWCF.KNmPreaiWCF.Open(int.Parse(port));
+        Drop();
+        host = KNmPreaiWCF.KNmPreaiWCF.Open(port);
     }
 
     [Fact]
