@@ -54,17 +54,12 @@ namespace KNmPreaiBD
                     }
                     return obj;
                 }
-                catch (TimeoutException)
+                catch (TimeoutException e)
                 {
-                    // A timeout gets the same single reconnect and retry. The first attempt may
-                    // already have been applied on the server before the timeout.
+                    // A timeout gets the same reconnect, but the update is not resent: the first
+                    // attempt may already have been applied on the server, so it is reported.
                     InicializaServer();
-                    object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                    if (obj == null)
-                    {
-                        return DBNull.Value;
-                    }
-                    return obj;
+                    throw new COMException(e.GetType().FullName + Message);
                 }
                 catch (Exception e)
                 {
@@ -509,14 +504,12 @@ namespace KNmPreaiBD
                     pDataOUT = pDataOut;
                     return retorno;
                 }
-                catch (TimeoutException)
+                catch (TimeoutException te)
                 {
+                    // The statement may already have run on the server, so after a timeout it is
+                    // not resent; the channel is reconnected and the timeout reported.
                     InicializaServer();
-                    object[] pData = (object[])pDataIN;
-                    object[] pDataOut;
-                    int retorno = com.EjecutarSQL(pData, out pDataOut, out pStError);
-                    pDataOUT = pDataOut;
-                    return retorno;
+                    throw new COMException(te.GetType().FullName + "  " + Message);
                 }
                 catch (Exception e)
                 {
@@ -628,13 +621,18 @@ namespace KNmPreaiBD
 
             /// <summary>
             /// The values are kept so InicializaServer can rebuild the channel later. Each call
-            /// replaces the channel field, and this method does not close the previous channel.
+            /// replaces the channel field and aborts the previous channel.
             /// </summary>
             public void Set_Appserver(string valueA, string valueB)
             {
                 g_valueA = valueA;
                 g_valueB = valueB;
+                ServiceReference.IKNmPreaiWCF previous = com;
                 com = new ServiceWrapper<ServiceReference.IKNmPreaiWCF>(valueA, valueB).Channel;
+                if (previous != null)
+                {
+                    ((IClientChannel)previous).Abort();
+                }
             }
 
             private void OnChannelFaulted(object sender, EventArgs e)

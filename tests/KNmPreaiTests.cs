@@ -211,6 +211,24 @@ public class KNmPreaiTests : IDisposable
     }
 
     [Fact]
+    public void AS_ApplyUpdates_And_EjecutarSQL_AfterATimeout_ReconnectButDoNotResend()
+    {
+        LogIn();
+        int errorCount, recsOut;
+        object ownerData = null, parameters = DBNull.Value, dataOut;
+        string error;
+        server.AS_ApplyUpdates("Reenvio", new byte[] { 1 }, 0, out errorCount, ref ownerData);
+        Restart();
+        COMException e = Assert.Throws<COMException>(
+            () => server.AS_ApplyUpdates("Reenvio", new byte[] { 2 }, 0, out errorCount, ref ownerData));
+        Assert.EndsWith(Inactivity, e.Message);
+        Assert.Equal(new byte[] { 1 }, server.AS_GetRecords("Reenvio", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+        Restart();
+        Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
+        Assert.Equal(1, server.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
+    }
+
+    [Fact]
     public void Dispose_ClosesTheChannel()
     {
         LogIn();
