@@ -21,8 +21,8 @@ namespace KNmPreaiBD
             private object g_data_in;
             private object g_data_out;
             private string g_Txterror;
-            private string g_valueA;
-            private string g_valueB;
+            private string g_host;
+            private string g_port;
             public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
             {
                 try
@@ -609,7 +609,7 @@ namespace KNmPreaiBD
             /// </summary>
             private void InicializaServer()
             {
-                Set_Appserver(g_valueA, g_valueB);
+                Set_Appserver(g_host, g_port);
                 // ProgramLogin handles connection and timeout failures by returning 0, not by
                 // throwing. A reconnect whose login cannot reach the server therefore passes this
                 // check, and the caller's retry runs on the new channel.
@@ -623,12 +623,12 @@ namespace KNmPreaiBD
             /// The values are kept so InicializaServer can rebuild the channel later. Each call
             /// replaces the channel field and aborts the previous channel.
             /// </summary>
-            public void Set_Appserver(string valueA, string valueB)
+            public void Set_Appserver(string host, string port)
             {
-                g_valueA = valueA;
-                g_valueB = valueB;
+                g_host = host;
+                g_port = port;
                 ServiceReference.IKNmPreaiWCF previous = com;
-                com = new ServiceWrapper<ServiceReference.IKNmPreaiWCF>(valueA, valueB).Channel;
+                com = new ServiceWrapper<ServiceReference.IKNmPreaiWCF>(host, port).Channel;
                 if (previous != null)
                 {
                     ((IClientChannel)previous).Abort();
@@ -664,7 +664,7 @@ namespace KNmPreaiBD
         [GuidAttribute("AF3710C4-75B2-4707-A221-ADB26CCF354F"), ComVisible(true)]
         public interface IKNmPreai
         {
-            void Set_Appserver(string valueA, string valueB);
+            void Set_Appserver(string host, string port);
             int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
             int Generic(object pDataIN, out object pDataOUT);
             DateTime BuscarFechaServidor();
