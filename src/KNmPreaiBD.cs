@@ -59,7 +59,7 @@ namespace KNmPreaiBD
                     // A timeout gets the same reconnect, but the update is not resent: the first
                     // attempt may already have been applied on the server, so it is reported.
                     InicializaServer();
-                    throw new COMException(e.GetType().FullName + Message);
+                    throw new COMException(e.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -160,9 +160,9 @@ namespace KNmPreaiBD
                 }
                 catch (TimeoutException e)
                 {
-                    // The text appended here is the fixed inactivity message from the Message
-                    // field, not the exception's own message.
-                    throw new COMException(e.GetType().FullName + Message);
+                    // The text appended here is the fixed inactivity message, not the exception's
+                    // own message.
+                    throw new COMException(e.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -186,7 +186,7 @@ namespace KNmPreaiBD
                 }
                 catch (TimeoutException e)
                 {
-                    throw new COMException(e.GetType().FullName + Message);
+                    throw new COMException(e.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -210,7 +210,7 @@ namespace KNmPreaiBD
                 }
                 catch (TimeoutException e)
                 {
-                    throw new COMException(e.GetType().FullName + Message);
+                    throw new COMException(e.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -234,7 +234,7 @@ namespace KNmPreaiBD
                 }
                 catch (TimeoutException e)
                 {
-                    throw new COMException(e.GetType().FullName + Message);
+                    throw new COMException(e.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -261,7 +261,7 @@ namespace KNmPreaiBD
                 }
                 catch (TimeoutException e)
                 {
-                    throw new COMException(e.GetType().FullName + Message);
+                    throw new COMException(e.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -340,11 +340,11 @@ namespace KNmPreaiBD
                 {
                     // Connection failures and timeouts are not retried here. They are reported
                     // with the type name plus the fixed inactivity message.
-                    throw new COMException(ex.GetType().FullName + Message);
+                    throw new COMException(ex.GetType().FullName + InactivityMessage);
                 }
                 catch (TimeoutException te)
                 {
-                    throw new COMException(te.GetType().FullName + Message);
+                    throw new COMException(te.GetType().FullName + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -363,11 +363,11 @@ namespace KNmPreaiBD
                 }
                 catch (CommunicationException ex)
                 {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (TimeoutException te)
                 {
-                    throw new COMException(te.GetType().FullName + "  " + Message);
+                    throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (Exception ex)
                 {
@@ -387,11 +387,11 @@ namespace KNmPreaiBD
                 }
                 catch (CommunicationException ex)
                 {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (TimeoutException te)
                 {
-                    throw new COMException(te.GetType().FullName + "  " + Message);
+                    throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (Exception ex)
                 {
@@ -415,11 +415,11 @@ namespace KNmPreaiBD
                 }
                 catch (CommunicationException ex)
                 {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (TimeoutException te)
                 {
-                    throw new COMException(te.GetType().FullName + "  " + Message);
+                    throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -441,11 +441,11 @@ namespace KNmPreaiBD
                 }
                 catch (CommunicationException ex)
                 {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (TimeoutException te)
                 {
-                    throw new COMException(te.GetType().FullName + "  " + Message);
+                    throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -466,11 +466,11 @@ namespace KNmPreaiBD
                 }
                 catch (CommunicationException ex)
                 {
-                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                    throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (TimeoutException te)
                 {
-                    throw new COMException(te.GetType().FullName + "  " + Message);
+                    throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -509,7 +509,7 @@ namespace KNmPreaiBD
                     // The statement may already have run on the server, so after a timeout it is
                     // not resent; the channel is reconnected and the timeout reported.
                     InicializaServer();
-                    throw new COMException(te.GetType().FullName + "  " + Message);
+                    throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
                 }
                 catch (Exception e)
                 {
@@ -596,7 +596,7 @@ namespace KNmPreaiBD
             /// This is a fixed inactivity text used in several error messages in place of the
             /// exception's own message.
             /// </summary>
-            readonly string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+            readonly string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
             public KNmPreai()
             {
