@@ -83,7 +83,7 @@ namespace KNmPreaiBD
                     Params = "";
                 }
                 object[] parametros;
-                if (Params is object[] && !(Params is System.DBNull))
+                if (Params is object[])
                 {
                     parametros = (object[])Params;
                 }
@@ -432,8 +432,7 @@ namespace KNmPreaiBD
                 try
                 {
                     object[] pData = (object[])pDataIN;
-                    int retorno = com.GenerarRMT(pData);
-                    return retorno;
+                    return com.GenerarRMT(pData);
                 }
                 catch (FaultException e)
                 {
@@ -652,8 +651,7 @@ namespace KNmPreaiBD
                         ((IClientChannel)com).Abort();
                         return;
                     }
-                    ICommunicationObject co = (ICommunicationObject)com;
-                    co.Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
